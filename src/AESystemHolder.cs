@@ -1,10 +1,4 @@
 using System;
-using Elsys.AddIn.Host;
-using Elsys.DataSources;
-using Elsys.HdfFiles;
-using Elsys.HdfFiles.FileStructure;
-using Elsys.MeasurementMetaData;
-using Elsys.TpcAccess;
 
 namespace AcousticEmissionPlugin
 {

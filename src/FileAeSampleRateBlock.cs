@@ -1,8 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using Elsys.DataSources;
+using Elsys.HdfFiles;
 using Elsys.HdfFiles.FileStructure;
-using Elsys.TransPC.Devices.Interfaces;
 
 namespace AcousticEmissionPlugin
 {
@@ -68,7 +69,7 @@ namespace AcousticEmissionPlugin
         public double[] GetData(DataConvertType type)
         {
             return _block.GetData(0, (int)BlockLength, 
-                type == DataConvertType.Raw ? 
+                type == DataConvertType.Volt ? 
                     DataType_File.Raw : DataType_File.RealValue);
         }
     }

@@ -1,21 +1,3 @@
-using Elsys.TpcAccess;
-using Elsys.TpcAccess.Enumerations;
-using Elsys.TransPC.Devices;
-using Elsys.TransPC.Devices.Independent;
-using Elsys.TransPC.Devices.Enumerations;
-using Elsys.TransPC.Devices.Exceptions;
-using Elsys.TransPC.ColorSystem;
-
-using Elsys.Plots;
-using Elsys.Plots.Data;
-using Elsys.Plots.Data.PlotFilter;
-using Elsys.Plots.Plotters.OpenXml;
-using Elsys.Plots.Axes;
-using Elsys.Plots.PlotDataObjects;
-using Elsys.Plots.Control;
-
-
-
 using Elsys.Utils;
 
 namespace AcousticEmissionPlugin

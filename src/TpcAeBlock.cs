@@ -3,18 +3,6 @@ using System;
 using Elsys.TpcAccess;
 using Elsys.TpcAccess.Enumerations;
 using Elsys.TransPC.Devices;
-using Elsys.TransPC.Devices.Independent;
-using Elsys.TransPC.Devices.Api2;
-using Elsys.TransPC.Devices.Exceptions;
-using Elsys.TransPC.ColorSystem;
-
-using Elsys.Plots;
-using Elsys.Plots.Data;
-using Elsys.Plots.Data.PlotFilter;
-using Elsys.Plots.Plotters.OpenXml;
-using Elsys.Plots.Axes;
-using Elsys.Plots.PlotDataObjects;
-using Elsys.Plots.Control;
 
 
 namespace AcousticEmissionPlugin
@@ -53,9 +41,9 @@ namespace AcousticEmissionPlugin
 
         public double[] GetData(DataConvertType type)
         {
-            // RawData selects the test signal; every other convert type selects the measurement
+            // Volt selects the test signal; every other convert type selects the measurement
             // data.
-            return _block.GetData(type == DataConvertType.RawData ? DataType.TestSignal : DataType.Measurement);
+            return _block.GetData(type == DataConvertType.Volt ? DataType.TestSignal : DataType.Measurement);
         }
     }
 

@@ -125,15 +125,16 @@ namespace AcousticEmissionPlugin
         void BuildChannelList()
         {
             {
-                // The active list is built from every input with no activity filter, so both lists
-                // currently hold the same inputs as separate objects.
+                // The active list holds only the inputs that are active, as separate objects from
+                // those of the list of all inputs.
                 var inputs = TpcSystemHolder.TheTpcSystem.GetAllInputs();
 
                 var aeChannels = new List<IAEChannel>();
                 foreach (var tpcInput in inputs)
                 {
                     IAEChannel chn = new TpcAEChannel(this, tpcInput);
-                    aeChannels.Add(chn);
+                    if (chn.IsActive)
+                        aeChannels.Add(chn);
                 }
                 _activeInputs = aeChannels;
             }
