@@ -105,8 +105,8 @@ namespace Elsys.HdfFiles
     public class Tpc5FileReadHandle : IDisposable
     {
         public bool IsOpen { get; private set; }
-        public string FilePath { get; set; }
-        public Tpc5File Tpc5File { get; set; }
+        public string FilePath { get; }
+        public Tpc5File Tpc5File { get; }
 
         internal Tpc5FileReadHandle(string path, Tpc5File file)
         {

@@ -16,7 +16,7 @@ using Xunit;
 
 namespace AcousticEmissionPlugin.Tests
 {
-    public class AeWindowTests : IDisposable
+    public partial class AeWindowTests : IDisposable
     {
         /// <summary>
         /// Channel A: block 0 has another sample rate than block 1, so it is the ECR dual block.
