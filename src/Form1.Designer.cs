@@ -1,3 +1,4 @@
+// Layout of the AE window: channel list, source label, result grid and analysis timer.
 namespace AcousticEmissionPlugin
 {
     partial class Form1

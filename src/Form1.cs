@@ -1,3 +1,4 @@
+// The AE window: channel list, block analysis and the results that export and formulas read.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
