@@ -105,11 +105,12 @@ namespace AcousticEmissionPlugin
         }
 
         /// <summary>
-        /// Reads the first cell of a min/max reduction over the start of the block.
+        /// Reads the maximum cell of the first slice of a min/max reduction over the start of the
+        /// block.
         /// </summary>
         public double GetMaxValue(int blockNr)
         {
-            return _channel.Blocks[blockNr].GetMinMaxData(0, 1, 2)[0, 0];
+            return _channel.Blocks[blockNr].GetMinMaxData(0, 1, 2)[0, 1];
         }
 
         public double GetMinValue(int blockNr)

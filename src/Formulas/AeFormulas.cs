@@ -62,8 +62,7 @@ namespace AcousticEmissionPlugin.Formulas
                 return double.NaN;
             if (dict.TryGetValue(channel, out var blockDatalist))
             {
-                // Only the upper bound is checked; a negative block number reaches the indexer.
-                if (blockDatalist.Count == 0 || blockNr >= blockDatalist.Count)
+                if (blockDatalist.Count == 0 || blockNr < 0 || blockNr >= blockDatalist.Count)
                     return double.NaN;
                 var blockData = blockDatalist[blockNr];
                 return GetValue(blockData);
