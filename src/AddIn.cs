@@ -58,7 +58,7 @@ namespace AcousticEmissionPlugin
         /// Shows the single shared Form1 as a dockable window; does nothing when no host was
         /// imported.
         /// </summary>
-        private void _aeButton_Click(object sender, EventArgs e)
+        private void _rbtShowAePlugin_Click(object sender, EventArgs e)
         {
             if (Host != null)
             {
@@ -170,7 +170,7 @@ namespace AcousticEmissionPlugin
                     SmallImage = ResAcousticEmission.AcousticEmission_16x16,                    
                 };
 
-                _rbtShowAePlugin.Click += _aeButton_Click;
+                _rbtShowAePlugin.Click += _rbtShowAePlugin_Click;
 
                 _rbtExportData = new RibbonButton
                 {

@@ -91,11 +91,11 @@ namespace AcousticEmissionPlugin
         }
         private long GetBlockSize(Input input)
         {
-            Board bds = input.Board;
+            Board board = input.Board;
             // In ECR mode the board's maximum block length is used in place of the fixed block
             // length.
-            if (!bds.TimeBaseSettings.IsEcr) return bds.TimeBaseSettings.BlkBlockLength;
-            else return bds.TimeBaseSettings.EcrMaximumBlockLength;
+            if (!board.TimeBaseSettings.IsEcr) return board.TimeBaseSettings.BlkBlockLength;
+            else return board.TimeBaseSettings.EcrMaximumBlockLength;
         }
         public IAEBlock GetBlock(int blockNr)
         {
