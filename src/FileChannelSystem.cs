@@ -58,7 +58,7 @@ namespace AcousticEmissionPlugin
             {
                 IChannel channel = _block.Channel;
                 return BlockNumber == 0 && channel.Blocks.Count > 1 && 
-                    !(channel.Blocks[1].SampleRateHertz == _block.SampleRateHertz);
+                    channel.Blocks[1].SampleRateHertz != _block.SampleRateHertz;
             }
         }
 

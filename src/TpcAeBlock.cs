@@ -35,8 +35,8 @@ namespace AcousticEmissionPlugin
         /// True only for block 0, and only when its cluster runs in either ECR dual mode. Every
         /// other block reports false even in those modes.
         /// </summary>
-        public bool IsEcrDual => (_block.Input.TransPCSystem.GetOperationMode(_block.Input.Board.ClusterNumber) == Elsys.TpcAccess.Enumerations.TimeBaseMode.ECRDual
-                                   || _block.Input.TransPCSystem.GetOperationMode(_block.Input.Board.ClusterNumber) == Elsys.TpcAccess.Enumerations.TimeBaseMode.ECRIntrinsicDual)
+        public bool IsEcrDual => (_block.Input.TransPCSystem.GetOperationMode(_block.Input.Board.ClusterNumber) == TimeBaseMode.ECRDual
+                                   || _block.Input.TransPCSystem.GetOperationMode(_block.Input.Board.ClusterNumber) == TimeBaseMode.ECRIntrinsicDual)
                                  && (_block.BlockNumber == 0);
 
         public double[] GetData(DataConvertType type)
