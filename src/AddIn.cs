@@ -97,8 +97,7 @@ namespace AcousticEmissionPlugin
                                 List<BlockData> channelDataBlks = blockInfos[channel];
                                 // A null channel name is written as an empty header instead of
                                 // failing.
-                                string channelName = channel.Name ?? "";
-                                fw.WriteLine("Channel: " + channelName);
+                                fw.WriteLine("Channel: " + (channel.Name ?? ""));
                                 fw.WriteLine("Blk No\tStart Time\tTrigger Time [s]\tEnergy");
 
                                 foreach (BlockData data in channelDataBlks)
@@ -225,8 +224,7 @@ namespace AcousticEmissionPlugin
         /// </summary>
         public Control CreateControl(string uid, out string title)
         {
-            Type type = typeof(Form1);
-            if (uid.Equals(type.GUID.ToString()))
+            if (uid.Equals(typeof(Form1).GUID.ToString()))
             {
                 Form1 form = GetForm();
 

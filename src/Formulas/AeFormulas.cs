@@ -64,8 +64,7 @@ namespace AcousticEmissionPlugin.Formulas
             {
                 if (blockDatalist.Count == 0 || blockNr < 0 || blockNr >= blockDatalist.Count)
                     return double.NaN;
-                var blockData = blockDatalist[blockNr];
-                return GetValue(blockData);
+                return GetValue(blockDatalist[blockNr]);
             }
 
             return double.NaN;
@@ -99,8 +98,7 @@ namespace AcousticEmissionPlugin.Formulas
             {
                 foreach (var blockData in blockDatalist)
                 {
-                    var thisData = GetValue(blockData);
-                    dataList.Add(thisData);
+                    dataList.Add(GetValue(blockData));
                 }
             }
             return dataList;
@@ -132,8 +130,7 @@ namespace AcousticEmissionPlugin.Formulas
                     return double.NaN;
 
                 // The most recently added block is taken as the last one.
-                var blockData = blockDatalist[blockDatalist.Count - 1];
-                return GetValue(blockData);
+                return GetValue(blockDatalist[blockDatalist.Count - 1]);
             }
 
             return double.NaN;
